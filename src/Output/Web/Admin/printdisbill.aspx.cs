@@ -13,6 +13,24 @@ using Microsoft.VisualBasic.CompilerServices;
 
 public partial class IP_PrintDisbill : Page
   {
+    private GeneralFunctions _genFun = new GeneralFunctions();
+    private int decimalcount;
+
+    protected void Page_Load(object sender, EventArgs e)
+    {
+      PrintDisbill(Request.QueryString["slno"], Request.QueryString["ipno"], Request.QueryString["SplitBill"] ?? "N");
+      Response.End();
+    }
+
+    private void ExportToExcel()
+    {
+      StringWriter StringWriter = new StringWriter();
+      PrintAreaDiv.RenderControl(new HtmlTextWriter(StringWriter));
+      Response.ContentType = "application/vnd.ms-excel";
+      Response.AddHeader("content-disposition", "attachment;filename=DischargeBill.xls");
+      Response.Write(StringWriter.ToString());
+    }
+
     private void  PrintDisbill(string slno, string ipno = "", string SplitBill = "N")
     {
       try
@@ -1241,7 +1259,7 @@ public partial class IP_PrintDisbill : Page
                             }
                             else
                             {
-                              SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(Operators.SubtractObject(SumGross, PharmSplitReturn)), 0, Strings.FormatNumber(Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn)), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
+                              SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(SumGross), 0, Strings.FormatNumber(Conversion.Val(SumGross), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
                               Advance = Conversion.Val(Advance) - Conversion.Val(SumGross);
                               SplitBalLeft = 0d;
                               SplitSum = Conversion.Val(SplitSum) - Conversion.Val(SumGross);
