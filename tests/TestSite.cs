@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Text;
 using System.Threading;
 using Xunit;
 
@@ -77,8 +78,10 @@ public class TestSite : IDisposable
   {
     HttpResponseMessage Response = Open(UserCode, Url);
     Assert.Equal("application/pdf", Response.Content.Headers.ContentType.MediaType);
+    byte[] Pdf = Response.Content.ReadAsByteArrayAsync().Result;
+    Assert.EndsWith("%%EOF", Encoding.ASCII.GetString(Pdf).TrimEnd());
     string PdfFile = Path.GetTempFileName();
-    File.WriteAllBytes(PdfFile, Response.Content.ReadAsByteArrayAsync().Result);
+    File.WriteAllBytes(PdfFile, Pdf);
     return Run("pdftotext", "-layout " + PdfFile + " -");
   }
 }

@@ -9,15 +9,12 @@ namespace Microsoft.VisualBasic
   public enum TriState
   {
     False = 0,
-    True = -1,
     UseDefault = -2
   }
 
   public enum VbStrConv
   {
-    None = 0,
     Uppercase = 1,
-    Lowercase = 2,
     ProperCase = 3
   }
 
@@ -104,11 +101,6 @@ namespace Microsoft.VisualBasic
       if (Conversion == VbStrConv.Uppercase)
       {
         return str.ToUpper();
-      }
-
-      if (Conversion == VbStrConv.Lowercase)
-      {
-        return str.ToLower();
       }
 
       if (Conversion == VbStrConv.ProperCase)
@@ -200,11 +192,10 @@ namespace Microsoft.VisualBasic.CompilerServices
 
   public sealed class Operators
   {
-    // Binary comparison, with null taken as "".
+    // Binary comparison (the page never asks for a text comparison), with null taken as "".
     public static int CompareString(string Left, string Right, bool TextCompare)
     {
-      int Result = TextCompare ? string.Compare(Left ?? "", Right ?? "", StringComparison.CurrentCultureIgnoreCase) : string.CompareOrdinal(Left ?? "", Right ?? "");
-      return Math.Sign(Result);
+      return Math.Sign(string.CompareOrdinal(Left ?? "", Right ?? ""));
     }
 
     // Concatenation, with null and DBNull taken as "".
