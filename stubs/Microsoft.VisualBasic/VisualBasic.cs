@@ -125,19 +125,15 @@ namespace Microsoft.VisualBasic
 
 namespace Microsoft.VisualBasic.CompilerServices
 {
+  // The VB runtime keeps the error for its Err object, which the page never reads: nothing to keep here.
   public sealed class ProjectData
   {
-    [ThreadStatic]
-    private static Exception LastError;
-
     public static void SetProjectError(Exception ex)
     {
-      LastError = ex;
     }
 
     public static void ClearProjectError()
     {
-      LastError = null;
     }
   }
 
