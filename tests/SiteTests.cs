@@ -1,5 +1,6 @@
 using System.IO;
 using System.Net.Http;
+using Datamate.Mediware.CAS.Core;
 using Datamate.Mediware.CAS.Domain;
 using Xunit;
 
@@ -26,6 +27,24 @@ public class SiteTests
     Assert.DoesNotContain("[", Text);
     Assert.Contains("Duplicate Bill", TestSite.PdfText("U1", BillUrl));
     Assert.DoesNotContain("Duplicate Bill", TestSite.PdfText("U2", BillUrl));
+  }
+
+  [Fact]
+  public void PrintsABillRowWhoseDiscountNetAndTaxAreNull()
+  {
+    string Text;
+
+    try
+    {
+      SqlHelper.ExecuteNonQuery("update DISCHARGEDETAIL set DSN_DISCOUNT = NULL, DSN_NET = NULL, DSN_TOTTAX = NULL where HD_CODE = 'RM'");
+      Text = TestSite.PdfText("U1", BillUrl);
+    }
+    finally
+    {
+      SqlHelper.ExecuteNonQuery("update DISCHARGEDETAIL set DSN_DISCOUNT = 0, DSN_NET = 3000, DSN_TOTTAX = 0 where HD_CODE = 'RM'");
+    }
+
+    Assert.Matches(@"Room Rent\s+3,000.00\s+0.00\s+0.00\s+0.00\s+0.00", Text);
   }
 
   [Fact]

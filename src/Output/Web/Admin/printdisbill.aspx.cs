@@ -1079,28 +1079,28 @@ public partial class IP_PrintDisbill : Page
                   }
                   else if (Operators.CompareString(IdStr, "Gross Normal", false) == 0)
                   {
-                    HTMLTable.AppendLine("<td style='" + Colum.ItemStyle + ItemTable.ItemDefaultCellStyle + "'>" + Strings.FormatNumber(Conversion.Val(_dr["GROSS"]), -1, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault) + "</td>");
+                    HTMLTable.AppendLine("<td style='" + Colum.ItemStyle + ItemTable.ItemDefaultCellStyle + "'>" + Strings.FormatNumber(Conversion.Val(Interaction.IIf(Information.IsDBNull(_dr["GROSS"]), 0, _dr["GROSS"])), -1, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault) + "</td>");
                   }
                   else if (Operators.CompareString(IdStr, "Discount", false) == 0)
                   {
-                    HTMLTable.AppendLine("<td style='" + Colum.ItemStyle + ItemTable.ItemDefaultCellStyle + "'>" + Strings.FormatNumber(Convert.ToDouble(_dr["DSN_DISCOUNT"]), -1, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault) + "</td>");
+                    HTMLTable.AppendLine("<td style='" + Colum.ItemStyle + ItemTable.ItemDefaultCellStyle + "'>" + Strings.FormatNumber(Convert.ToDouble(Interaction.IIf(Information.IsDBNull(_dr["DSN_DISCOUNT"]), 0, _dr["DSN_DISCOUNT"])), -1, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault) + "</td>");
                   }
                   else if (Operators.CompareString(IdStr, "Net Amount", false) == 0)
                   {
-                    HTMLTable.AppendLine("<td style='" + Colum.ItemStyle + ItemTable.ItemDefaultCellStyle + "'>" + Strings.FormatNumber(Convert.ToDouble(_dr["NET"]), -1, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault) + "</td>");
+                    HTMLTable.AppendLine("<td style='" + Colum.ItemStyle + ItemTable.ItemDefaultCellStyle + "'>" + Strings.FormatNumber(Convert.ToDouble(Interaction.IIf(Information.IsDBNull(_dr["NET"]), 0, _dr["NET"])), -1, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault) + "</td>");
                   }
                   else if (Operators.CompareString(IdStr, "Tax Amount", false) == 0)
                   {
                     if (Operators.CompareString(MHC_GST, "Y", false) == 0)
                     {
-                      HTMLTable.AppendLine("<td style='" + Colum.ItemStyle + ItemTable.ItemDefaultCellStyle + "'>" + Strings.FormatNumber(Convert.ToDouble(_dr["Tottax"]), -1, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault) + "</td>");
+                      HTMLTable.AppendLine("<td style='" + Colum.ItemStyle + ItemTable.ItemDefaultCellStyle + "'>" + Strings.FormatNumber(Convert.ToDouble(Interaction.IIf(Information.IsDBNull(_dr["Tottax"]), 0, _dr["Tottax"])), -1, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault) + "</td>");
                     }
                   }
                   else if (Operators.CompareString(IdStr, "Net Amount With Tax", false) == 0)
                   {
                     if (Operators.CompareString(MHC_GST, "Y", false) == 0)
                     {
-                      PTDetails = Conversions.ToDouble(Strings.FormatNumber(Convert.ToDouble(_dr["NET"]) + Convert.ToDouble(_dr["Tottax"]), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault));
+                      PTDetails = Conversions.ToDouble(Strings.FormatNumber(Convert.ToDouble(Interaction.IIf(Information.IsDBNull(_dr["NET"]), 0, _dr["NET"])) + Convert.ToDouble(Interaction.IIf(Information.IsDBNull(_dr["Tottax"]), 0, _dr["Tottax"])), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault));
 
                       HTMLTable.AppendLine("<td style='" + Colum.ItemStyle + ItemTable.ItemDefaultCellStyle + "'>" + Strings.FormatNumber(PTDetails, decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault) + "</td>");
                     }
@@ -1557,6 +1557,8 @@ public partial class IP_PrintDisbill : Page
         {
           _genFun.AddToLogFile("PrintDisBill ; Method Name : " + System.Reflection.MethodBase.GetCurrentMethod().Name + ", Exception Name: " + PDFGenerator.ErrorString);
           _genFun.AddToLogFile("PrintDisBill ; Method Name : " + System.Reflection.MethodBase.GetCurrentMethod().Name + ", Html Content: " + HTMLstr);
+          Response.StatusCode = 500;
+          return;
         }
 
         PDFGenerator.DebugMode = false;
@@ -1571,6 +1573,7 @@ public partial class IP_PrintDisbill : Page
         ProjectData.SetProjectError(Exc);
         var ex = Exc;
         _genFun.AddToLogFile("Method : " + System.Reflection.MethodBase.GetCurrentMethod().Name + " , Exception: " + ex.Message + " Exception Path : " + HttpContext.Current.Request.RawUrl, ex);
+        Response.StatusCode = 500;
         ProjectData.ClearProjectError();
       }
     }
