@@ -125,18 +125,6 @@ namespace Microsoft.VisualBasic
 
 namespace Microsoft.VisualBasic.CompilerServices
 {
-  // The VB runtime keeps the error for its Err object, which the page never reads: nothing to keep here.
-  public sealed class ProjectData
-  {
-    public static void SetProjectError(Exception ex)
-    {
-    }
-
-    public static void ClearProjectError()
-    {
-    }
-  }
-
   public sealed class Conversions
   {
     public static string ToString(object Value)

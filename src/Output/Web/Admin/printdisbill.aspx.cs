@@ -1568,13 +1568,10 @@ public partial class IP_PrintDisbill : Page
           IpDischargeBillBLL.UpdateBillForPrint(slno, "S", SummaryCount + 1);
         }
       }
-      catch (Exception Exc)
+      catch (Exception ex)
       {
-        ProjectData.SetProjectError(Exc);
-        var ex = Exc;
         _genFun.AddToLogFile("Method : " + System.Reflection.MethodBase.GetCurrentMethod().Name + " , Exception: " + ex.Message + " Exception Path : " + HttpContext.Current.Request.RawUrl, ex);
         Response.StatusCode = 500;
-        ProjectData.ClearProjectError();
       }
     }
 
