@@ -540,28 +540,18 @@ public partial class IP_PrintDisbill : Page
         if (DtPriv.Rows.Count > 0)
         {
           int MenuCount = 0;
-
-          checked
+          for (MenuCount = 0; MenuCount <= DtPriv.Rows.Count - 1; MenuCount++)
           {
+            if (Operators.CompareString(DtPriv.Rows[MenuCount]["CMENU_UNIQUEID"].ToString(), "ALLOW_ORIGINAL_DISCHARGE_PRINT", false) == 0)
             {
-              var LastMenuIndex = DtPriv.Rows.Count - 1;
-              for (MenuCount = 0; MenuCount <= LastMenuIndex; MenuCount++)
-              {
-                if (Operators.CompareString(DtPriv.Rows[MenuCount]["CMENU_UNIQUEID"].ToString(), "ALLOW_ORIGINAL_DISCHARGE_PRINT", false) == 0)
-                {
-                  isOriginalDischargePrint = true;
-                }
-              }
+              isOriginalDischargePrint = true;
             }
           }
         }
 
         int SummaryCount = 0;
 
-        checked
-        {
-          SummaryCount = (int)Math.Round(Conversion.Val(DisData.Rows[0]["SummPrintCopy"]));
-        }
+        SummaryCount = (int)Math.Round(Conversion.Val(DisData.Rows[0]["SummPrintCopy"]));
 
         if (Conversion.Val(DisData.Rows[0]["SummPrintCopy"]) > OrginalCount)
         {
@@ -634,82 +624,69 @@ public partial class IP_PrintDisbill : Page
         if (DataTable3.Rows.Count > 0)
         {
           pharm = Information.IsDBNull(DataTable3.Rows[0]["Ipc_Phcode"]) ? "" : DataTable3.Rows[0]["Ipc_Phcode"].ToString();
-          checked
-          {
-            DecimalPTPayable = (int)Math.Round(Conversion.Val(Conversions.ToString(Operators.ConcatenateObject(DataTable3.Rows[0]["IPN_NETDECROUND"], ""))));
-            DecimalCredit = (int)Math.Round(Conversion.Val(Conversions.ToString(Operators.ConcatenateObject(DataTable3.Rows[0]["IPN_CRDECROUND"], ""))));
-          }
+          DecimalPTPayable = (int)Math.Round(Conversion.Val(Conversions.ToString(Operators.ConcatenateObject(DataTable3.Rows[0]["IPN_NETDECROUND"], ""))));
+          DecimalCredit = (int)Math.Round(Conversion.Val(Conversions.ToString(Operators.ConcatenateObject(DataTable3.Rows[0]["IPN_CRDECROUND"], ""))));
         }
 
 
         string BillPhGrp = "";
         int i;
-
-        checked
+        for (i = 0; i <= DisData.Rows.Count - 1; i++)
         {
+          BillPhGrp = Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[i]["Pc_Code"]), 0, DisData.Rows[i]["Pc_Code"].ToString()));
+
+          if (Operators.CompareString(BillPhGrp, pharm, false) == 0 & Operators.CompareString(SplitBill, "N", false) == 0)
           {
-            var LastBillIndex = DisData.Rows.Count - 1;
-            for (i = 0; i <= LastBillIndex; i++)
+            for (cnt = 0; cnt <= DtrPharmacyDetails.Rows.Count - 1; cnt++)
             {
-              BillPhGrp = Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[i]["Pc_Code"]), 0, DisData.Rows[i]["Pc_Code"].ToString()));
+              GrossTotalAmt = GrossTotalAmt + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DtrPharmacyDetails.Rows[cnt]["Gross"]), 0, DtrPharmacyDetails.Rows[cnt]["Gross"].ToString()))));
+              DiscountTotAmt = DiscountTotAmt + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DtrPharmacyDetails.Rows[cnt]["Discount"]), 0, DtrPharmacyDetails.Rows[cnt]["Discount"].ToString()))));
+              NetTotalAmt = NetTotalAmt + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DtrPharmacyDetails.Rows[cnt]["Net"]), 0, DtrPharmacyDetails.Rows[cnt]["Net"].ToString()))));
 
-              if (Operators.CompareString(BillPhGrp, pharm, false) == 0 & Operators.CompareString(SplitBill, "N", false) == 0)
+              if (IncludeTaxes)
               {
-                {
-                  var LastPharmacyIndex = DtrPharmacyDetails.Rows.Count - 1;
-                  for (cnt = 0; cnt <= LastPharmacyIndex; cnt++)
-                  {
-                    GrossTotalAmt = GrossTotalAmt + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DtrPharmacyDetails.Rows[cnt]["Gross"]), 0, DtrPharmacyDetails.Rows[cnt]["Gross"].ToString()))));
-                    DiscountTotAmt = DiscountTotAmt + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DtrPharmacyDetails.Rows[cnt]["Discount"]), 0, DtrPharmacyDetails.Rows[cnt]["Discount"].ToString()))));
-                    NetTotalAmt = NetTotalAmt + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DtrPharmacyDetails.Rows[cnt]["Net"]), 0, DtrPharmacyDetails.Rows[cnt]["Net"].ToString()))));
-
-                    if (IncludeTaxes)
-                    {
-                      PharmSplitReturn = PharmSplitReturn + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DtrPharmacyDetails.Rows[cnt]["Ret"]), 0, DtrPharmacyDetails.Rows[cnt]["Ret"].ToString())))) + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DtrPharmacyDetails.Rows[cnt]["Taxret"]), 0, DtrPharmacyDetails.Rows[cnt]["Taxret"].ToString()))));
-                    }
-                    else
-                    {
-                      PharmSplitReturn = PharmSplitReturn + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DtrPharmacyDetails.Rows[cnt]["Ret"]), 0, DtrPharmacyDetails.Rows[cnt]["Ret"].ToString()))));
-                    }
-                  }
-                }
+                PharmSplitReturn = PharmSplitReturn + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DtrPharmacyDetails.Rows[cnt]["Ret"]), 0, DtrPharmacyDetails.Rows[cnt]["Ret"].ToString())))) + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DtrPharmacyDetails.Rows[cnt]["Taxret"]), 0, DtrPharmacyDetails.Rows[cnt]["Taxret"].ToString()))));
               }
               else
               {
-                // print non pharmacy group
-                GrossTotalAmt = GrossTotalAmt + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[i]["Gross"]), 0, DisData.Rows[i]["Gross"].ToString()))));
-                DiscountTotAmt = DiscountTotAmt + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[i]["Dsn_Discount"]), 0, DisData.Rows[i]["Dsn_Discount"].ToString()))));
-                NetTotalAmt = NetTotalAmt + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[i]["Net"]), 0, DisData.Rows[i]["Net"].ToString()))));
-              }
-
-              Advance = Convert.ToDouble(Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["Dmn_Advancecr"]), 0, DisData.Rows[0]["Dmn_Advancecr"].ToString()))) + Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["Dmn_Advancech"]), 0, DisData.Rows[0]["Dmn_Advancech"].ToString()))));
-              PTCoPayableTotal = Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["Rpn_Totcopayment"]), 0, DisData.Rows[0]["Rpn_Totcopayment"].ToString()))));
-              NotInsTotalAmt = NotInsTotalAmt + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[i]["Dsn_Notinsured"]), 0, DisData.Rows[i]["Dsn_Notinsured"].ToString()))));
-              PTPayable = Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["Dmn_Ptpayable"]), 0, DisData.Rows[0]["Dmn_Ptpayable"].ToString()))));
-              Claim = Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["Dmn_Credit"]), 0, DisData.Rows[0]["Dmn_Credit"].ToString()))));
-              TaxTotalAmt = Conversions.ToDouble(Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["Salestaxch"]), 0, DisData.Rows[0]["Salestaxch"].ToString()))) + Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["Salestaxcr"]), 0, DisData.Rows[0]["Salestaxcr"].ToString()))));
-              SgstTotalAmt = Conversions.ToDouble(Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["DMN_TAXSPLIT1CH"]), 0, DisData.Rows[0]["DMN_TAXSPLIT1CH"].ToString()))) + Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["DMN_TAXSPLIT1CR"]), 0, DisData.Rows[0]["DMN_TAXSPLIT1CR"].ToString()))));
-              CgstTotalAmt = Conversions.ToDouble(Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["DMN_TAXSPLIT2CH"]), 0, DisData.Rows[0]["DMN_TAXSPLIT2CH"].ToString()))) + Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["DMN_TAXSPLIT2CR"]), 0, DisData.Rows[0]["DMN_TAXSPLIT2CR"].ToString()))));
-              NetWithTaxAmt = TaxTotalAmt + NetTotalAmt;
-              CessTotalAmt = Conversions.ToDouble(Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["Cessch"]), 0, DisData.Rows[0]["Cessch"].ToString()))) + Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["Cesscr"]), 0, DisData.Rows[0]["Cesscr"].ToString()))));
-              RowAdvance = Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[i]["Adv"]), 0, DisData.Rows[i]["Adv"].ToString()))));
-
-              if (Operators.CompareString(DisData.Rows[0]["dmc_cacr"].ToString(), "Credit", false) == 0 & Operators.CompareString(DisData.Rows[0]["DMC_MULTICREDITDISBILL"].ToString(), "A", false) == 0 & Operators.CompareString(DisData.Rows[0]["DMC_SENDFORAPPROVAL"].ToString(), "N", false) == 0 & RowAdvance > 0d)
-              {
-                if (PTPayable < 0d)
-                {
-                  BalanceToBeSettled = RowAdvance + PTPayable;
-                }
-                else
-                {
-                  BalanceToBeSettled = Advance;
-                }
-              }
-              else
-              {
-                BalanceToBeSettled = Conversions.ToDouble(Strings.FormatNumber(0, decimalcount));
+                PharmSplitReturn = PharmSplitReturn + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DtrPharmacyDetails.Rows[cnt]["Ret"]), 0, DtrPharmacyDetails.Rows[cnt]["Ret"].ToString()))));
               }
             }
+          }
+          else
+          {
+            // print non pharmacy group
+            GrossTotalAmt = GrossTotalAmt + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[i]["Gross"]), 0, DisData.Rows[i]["Gross"].ToString()))));
+            DiscountTotAmt = DiscountTotAmt + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[i]["Dsn_Discount"]), 0, DisData.Rows[i]["Dsn_Discount"].ToString()))));
+            NetTotalAmt = NetTotalAmt + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[i]["Net"]), 0, DisData.Rows[i]["Net"].ToString()))));
+          }
+
+          Advance = Convert.ToDouble(Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["Dmn_Advancecr"]), 0, DisData.Rows[0]["Dmn_Advancecr"].ToString()))) + Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["Dmn_Advancech"]), 0, DisData.Rows[0]["Dmn_Advancech"].ToString()))));
+          PTCoPayableTotal = Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["Rpn_Totcopayment"]), 0, DisData.Rows[0]["Rpn_Totcopayment"].ToString()))));
+          NotInsTotalAmt = NotInsTotalAmt + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[i]["Dsn_Notinsured"]), 0, DisData.Rows[i]["Dsn_Notinsured"].ToString()))));
+          PTPayable = Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["Dmn_Ptpayable"]), 0, DisData.Rows[0]["Dmn_Ptpayable"].ToString()))));
+          Claim = Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["Dmn_Credit"]), 0, DisData.Rows[0]["Dmn_Credit"].ToString()))));
+          TaxTotalAmt = Conversions.ToDouble(Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["Salestaxch"]), 0, DisData.Rows[0]["Salestaxch"].ToString()))) + Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["Salestaxcr"]), 0, DisData.Rows[0]["Salestaxcr"].ToString()))));
+          SgstTotalAmt = Conversions.ToDouble(Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["DMN_TAXSPLIT1CH"]), 0, DisData.Rows[0]["DMN_TAXSPLIT1CH"].ToString()))) + Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["DMN_TAXSPLIT1CR"]), 0, DisData.Rows[0]["DMN_TAXSPLIT1CR"].ToString()))));
+          CgstTotalAmt = Conversions.ToDouble(Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["DMN_TAXSPLIT2CH"]), 0, DisData.Rows[0]["DMN_TAXSPLIT2CH"].ToString()))) + Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["DMN_TAXSPLIT2CR"]), 0, DisData.Rows[0]["DMN_TAXSPLIT2CR"].ToString()))));
+          NetWithTaxAmt = TaxTotalAmt + NetTotalAmt;
+          CessTotalAmt = Conversions.ToDouble(Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["Cessch"]), 0, DisData.Rows[0]["Cessch"].ToString()))) + Convert.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["Cesscr"]), 0, DisData.Rows[0]["Cesscr"].ToString()))));
+          RowAdvance = Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[i]["Adv"]), 0, DisData.Rows[i]["Adv"].ToString()))));
+
+          if (Operators.CompareString(DisData.Rows[0]["dmc_cacr"].ToString(), "Credit", false) == 0 & Operators.CompareString(DisData.Rows[0]["DMC_MULTICREDITDISBILL"].ToString(), "A", false) == 0 & Operators.CompareString(DisData.Rows[0]["DMC_SENDFORAPPROVAL"].ToString(), "N", false) == 0 & RowAdvance > 0d)
+          {
+            if (PTPayable < 0d)
+            {
+              BalanceToBeSettled = RowAdvance + PTPayable;
+            }
+            else
+            {
+              BalanceToBeSettled = Advance;
+            }
+          }
+          else
+          {
+            BalanceToBeSettled = Conversions.ToDouble(Strings.FormatNumber(0, decimalcount));
           }
         }
 
@@ -1122,22 +1099,15 @@ public partial class IP_PrintDisbill : Page
 
         if (Operators.CompareString(SplitBill, "Y", false) == 0)
         {
-          checked
+          for (i = 0; i <= DtrPharmacyDetails.Rows.Count - 1; i++)
           {
+            if (IncludeTaxes)
             {
-              var LastPharmacyIndex = DtrPharmacyDetails.Rows.Count - 1;
-
-              for (i = 0; i <= LastPharmacyIndex; i++)
-              {
-                if (IncludeTaxes)
-                {
-                  PharmSplitReturn = PharmSplitReturn + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DtrPharmacyDetails.Rows[i]["Ret"]), 0, DtrPharmacyDetails.Rows[i]["Ret"].ToString())))) + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DtrPharmacyDetails.Rows[i]["Taxret"]), 0, DtrPharmacyDetails.Rows[i]["Taxret"].ToString()))));
-                }
-                else
-                {
-                  PharmSplitReturn = PharmSplitReturn + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DtrPharmacyDetails.Rows[i]["Ret"]), 0, DtrPharmacyDetails.Rows[i]["Ret"].ToString()))));
-                }
-              }
+              PharmSplitReturn = PharmSplitReturn + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DtrPharmacyDetails.Rows[i]["Ret"]), 0, DtrPharmacyDetails.Rows[i]["Ret"].ToString())))) + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DtrPharmacyDetails.Rows[i]["Taxret"]), 0, DtrPharmacyDetails.Rows[i]["Taxret"].ToString()))));
+            }
+            else
+            {
+              PharmSplitReturn = PharmSplitReturn + Conversions.ToDouble(Conversions.ToDecimal(Conversions.ToString(Interaction.IIf(Information.IsDBNull(DtrPharmacyDetails.Rows[i]["Ret"]), 0, DtrPharmacyDetails.Rows[i]["Ret"].ToString()))));
             }
           }
 
@@ -1152,245 +1122,222 @@ public partial class IP_PrintDisbill : Page
             SplitPrintTable = Printtables.GetPrintTable("[Item Split]");
             int ColCount;
 
-            checked
+            ColCount = SplitPrintTable.Fields.Count;
+            SplitTable.AppendLine("<table id='tblSplitist' class='tblSplitist'  cellspacing='0' cellpadding='0' style='" + SplitPrintTable.TableStyle + "'>");
+            SplitTable.AppendLine("<thead>");
+            SplitTable.AppendLine("      <tr style='" + SplitPrintTable.HeaderRowStyle + " height:20px;' >");
+            // Header Settings for header Bill Items
+
+            foreach (PrintField head in SplitPrintTable.Fields)
             {
-              ColCount = SplitPrintTable.Fields.Count;
-              SplitTable.AppendLine("<table id='tblSplitist' class='tblSplitist'  cellspacing='0' cellpadding='0' style='" + SplitPrintTable.TableStyle + "'>");
-              SplitTable.AppendLine("<thead>");
-              SplitTable.AppendLine("      <tr style='" + SplitPrintTable.HeaderRowStyle + " height:20px;' >");
-              // Header Settings for header Bill Items
-
-              foreach (PrintField head in SplitPrintTable.Fields)
+              if (head.Visible)
               {
-                if (head.Visible)
-                {
-                  string IdStr = head.Id;
+                string IdStr = head.Id;
 
-                  if (Operators.CompareString(IdStr, "Sl#", false) == 0)
-                  {
-                    SplitTable.AppendLine("<th style='" + head.HeaderStyle + SplitPrintTable.HeaderDefaultCellStyle + "'>" + head.Title + "</th>");
-                  }
-                  else if (Operators.CompareString(IdStr, "BillDate", false) == 0)
-                  {
-                    SplitTable.AppendLine("<th style='" + head.HeaderStyle + SplitPrintTable.HeaderDefaultCellStyle + "'>" + head.Title + "</th>");
-                  }
-                  else if (Operators.CompareString(IdStr, "BillNo", false) == 0)
-                  {
-                    SplitTable.AppendLine("<th style='" + head.HeaderStyle + SplitPrintTable.HeaderDefaultCellStyle + "'>" + head.Title + "</th>");
-                  }
-                  else if (Operators.CompareString(IdStr, "BillAmount", false) == 0)
-                  {
-                    SplitTable.AppendLine("<th style='" + head.HeaderStyle + SplitPrintTable.HeaderDefaultCellStyle + "'>" + head.Title + "</th>");
-                  }
+                if (Operators.CompareString(IdStr, "Sl#", false) == 0)
+                {
+                  SplitTable.AppendLine("<th style='" + head.HeaderStyle + SplitPrintTable.HeaderDefaultCellStyle + "'>" + head.Title + "</th>");
+                }
+                else if (Operators.CompareString(IdStr, "BillDate", false) == 0)
+                {
+                  SplitTable.AppendLine("<th style='" + head.HeaderStyle + SplitPrintTable.HeaderDefaultCellStyle + "'>" + head.Title + "</th>");
+                }
+                else if (Operators.CompareString(IdStr, "BillNo", false) == 0)
+                {
+                  SplitTable.AppendLine("<th style='" + head.HeaderStyle + SplitPrintTable.HeaderDefaultCellStyle + "'>" + head.Title + "</th>");
+                }
+                else if (Operators.CompareString(IdStr, "BillAmount", false) == 0)
+                {
+                  SplitTable.AppendLine("<th style='" + head.HeaderStyle + SplitPrintTable.HeaderDefaultCellStyle + "'>" + head.Title + "</th>");
                 }
               }
-
-              SplitTable.AppendLine("      </tr>");
-              SplitTable.AppendLine("     </thead>");
-              SplitTable.AppendLine("     <tbody>");
             }
+
+            SplitTable.AppendLine("      </tr>");
+            SplitTable.AppendLine("     </thead>");
+            SplitTable.AppendLine("     <tbody>");
+
             // Body Settings for Bill Items
-
+            for (i = 0; i <= SplitData.Rows.Count - 1; i++)
             {
-              var LastSplitIndex = SplitData.Rows.Count - 1;
-              checked
+              SplitSum += Conversion.Val(Interaction.IIf(Information.IsDBNull(SplitData.Rows[i]["Ptpay"]), 0, SplitData.Rows[i]["Ptpay"]));
+
+              string SplitBillType = Conversions.ToString(Interaction.IIf(Information.IsDBNull(SplitData.Rows[i]["Billtype"]), "", SplitData.Rows[i]["Billtype"]));
+
+              if (Operators.CompareString(OldBillType, SplitBillType, false) != 0)
               {
-                for (i = 0; i <= LastSplitIndex; i++)
+                SplitIteration = 0;
+
+                if (i != 0)
                 {
-                  SplitSum += Conversion.Val(Interaction.IIf(Information.IsDBNull(SplitData.Rows[i]["Ptpay"]), 0, SplitData.Rows[i]["Ptpay"]));
+                  object SumGross = SplitData.Compute("Sum(Gross)", "Billtype = '" + Conversions.ToString(OldBillType) + "'");
+                  SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
+                  SplitTable.AppendLine("<td style='text-align:right;border-top:1px solid gray;' colspan='" + Conversions.ToString(ColCount - 1) + "'>Total</td>");
+                  SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right;border-top:1px solid gray;'>", Interaction.IIf(Information.IsDBNull(SumGross), 0, Strings.FormatNumber(Conversion.Val(SumGross), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
+                  SplitTable.AppendLine("</tr>");
 
-                  string SplitBillType = Conversions.ToString(Interaction.IIf(Information.IsDBNull(SplitData.Rows[i]["Billtype"]), "", SplitData.Rows[i]["Billtype"]));
-
-                  if (Operators.CompareString(OldBillType, SplitBillType, false) != 0)
+                  if (Operators.CompareString(OldBillType, "PB", false) == 0)
                   {
-                    SplitIteration = 0;
+                    // Show the Medicine Return details in split
+                    SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
+                    SplitTable.AppendLine("<td style='text-align:right' colspan='" + Conversions.ToString(ColCount - 1) + "' >Medicine Return</td>");
+                    SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(PharmSplitReturn), 0, Strings.FormatNumber(Conversion.Val(PharmSplitReturn), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
+                    SplitTable.AppendLine("</tr>");
+                    // Show the Advance
+                    SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
+                    SplitTable.AppendLine("<td style='text-align:right' colspan='" + Conversions.ToString(ColCount - 1) + "'>Advance</td>");
 
-                    if (i != 0)
+                    if (Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn)) > Conversion.Val(Advance))
                     {
-                      {
-                        object SumGross = SplitData.Compute("Sum(Gross)", "Billtype = '" + Conversions.ToString(OldBillType) + "'");
-                        SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
-                        SplitTable.AppendLine("<td style='text-align:right;border-top:1px solid gray;' colspan='" + Conversions.ToString(ColCount - 1) + "'>Total</td>");
-                        SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right;border-top:1px solid gray;'>", Interaction.IIf(Information.IsDBNull(SumGross), 0, Strings.FormatNumber(Conversion.Val(SumGross), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
-                        SplitTable.AppendLine("</tr>");
-
-                        if (Operators.CompareString(OldBillType, "PB", false) == 0)
-                        {
-                          // Show the Medicine Return details in split
-                          {
-                            SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
-                            SplitTable.AppendLine("<td style='text-align:right' colspan='" + Conversions.ToString(ColCount - 1) + "' >Medicine Return</td>");
-                            SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(PharmSplitReturn), 0, Strings.FormatNumber(Conversion.Val(PharmSplitReturn), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
-                            SplitTable.AppendLine("</tr>");
-                          }
-                          // Show the Advance
-                          {
-                            SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
-                            SplitTable.AppendLine("<td style='text-align:right' colspan='" + Conversions.ToString(ColCount - 1) + "'>Advance</td>");
-
-                            if (Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn)) > Conversion.Val(Advance))
-                            {
-                              SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(Advance), 0, Strings.FormatNumber(Conversion.Val(Advance), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
-                              SplitBalLeft = Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn)) - Conversion.Val(Advance);
-                              SplitSum = Conversion.Val(SplitSum) - Conversion.Val(Advance);
-                              Advance = 0d;
-                            }
-                            else
-                            {
-                              SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(Operators.SubtractObject(SumGross, PharmSplitReturn)), 0, Strings.FormatNumber(Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn)), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
-                              Advance = Conversion.Val(Advance) - Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn));
-                              SplitBalLeft = 0d;
-                              SplitSum = Conversion.Val(SplitSum) - Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn));
-                            }
-                          }
-                        }
-                        else
-                        {
-                          {
-                            SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
-                            SplitTable.AppendLine("<td style='text-align:right' colspan='" + Conversions.ToString(ColCount - 1) + "'>Advance</td>");
-
-                            if (Conversion.Val(SumGross) > Conversion.Val(Advance))
-                            {
-                              SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(Advance), 0, Strings.FormatNumber(Conversion.Val(Advance), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
-                              SplitBalLeft = Conversion.Val(SumGross) - Conversion.Val(Advance);
-                              SplitSum = Conversion.Val(SplitSum) - Conversion.Val(Advance);
-                              Advance = 0d;
-                            }
-                            else
-                            {
-                              SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(SumGross), 0, Strings.FormatNumber(Conversion.Val(SumGross), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
-                              Advance = Conversion.Val(Advance) - Conversion.Val(SumGross);
-                              SplitBalLeft = 0d;
-                              SplitSum = Conversion.Val(SplitSum) - Conversion.Val(SumGross);
-                            }
-                          }
-                        }
-
-                        {
-                          SplitTable.AppendLine("</tr>");
-                          SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
-                          SplitTable.AppendLine("<td style='text-align:right;border-bottom:1px solid gray;' colspan='" + Conversions.ToString(ColCount - 1) + "'>Balance</td>");
-                          SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right;border-bottom:1px solid gray;'>", Interaction.IIf(Information.IsDBNull(SplitBalLeft), 0, Strings.FormatNumber(Conversion.Val(SplitBalLeft), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
-                          SplitTable.AppendLine("</tr>");
-                        }
-                      }
+                      SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(Advance), 0, Strings.FormatNumber(Conversion.Val(Advance), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
+                      SplitBalLeft = Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn)) - Conversion.Val(Advance);
+                      SplitSum = Conversion.Val(SplitSum) - Conversion.Val(Advance);
+                      Advance = 0d;
                     }
-
-
+                    else
                     {
-                      SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
-
-                      if (Operators.CompareString(SplitBillType, "PB", false) == 0)
-                      {
-                        SplitTable.AppendLine("<td colspan='" + Conversions.ToString(ColCount) + "' style='font-weight:bold;'>PHARMACY CREDIT BILL SUMMARY</td>");
-                      }
-                      else
-                      {
-                        SplitTable.AppendLine("<td colspan='" + Conversions.ToString(ColCount) + "' style='font-weight:bold;'>DIET CREDIT BILL SUMMARY</td>");
-                      }
-
-                      SplitTable.AppendLine("</tr>");
+                      SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(Operators.SubtractObject(SumGross, PharmSplitReturn)), 0, Strings.FormatNumber(Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn)), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
+                      Advance = Conversion.Val(Advance) - Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn));
+                      SplitBalLeft = 0d;
+                      SplitSum = Conversion.Val(SplitSum) - Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn));
                     }
                   }
-
-                  SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
-
-                  foreach (PrintField Colum in SplitPrintTable.Fields)
+                  else
                   {
-                    if (Colum.Visible)
-                    {
-                      string IdStr = Colum.Id;
+                    SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
+                    SplitTable.AppendLine("<td style='text-align:right' colspan='" + Conversions.ToString(ColCount - 1) + "'>Advance</td>");
 
-                      if (Operators.CompareString(IdStr, "Sl#", false) == 0)
-                      {
-                        SplitTable.AppendLine("<td style='" + Colum.ItemStyle + SplitPrintTable.ItemDefaultCellStyle + "'>" + Conversions.ToString(SplitIteration + 1) + "</td>");
-                        SplitIteration = SplitIteration + 1;
-                      }
-                      else if (Operators.CompareString(IdStr, "BillDate", false) == 0)
-                      {
-                        if (!Information.IsDBNull(SplitData.Rows[i]["Bmd_Date"]))
-                        {
-                          DateTime BillDate = Conversions.ToDate(SplitData.Rows[i]["Bmd_Date"]);
-                          SplitTable.AppendLine("<td style='" + Colum.ItemStyle + SplitPrintTable.ItemDefaultCellStyle + "'>" + BillDate.ToString("dd/MM/yyyy", System.Globalization.DateTimeFormatInfo.InvariantInfo) + "</td>");
-                        }
-                      }
-                      else if (Operators.CompareString(IdStr, "BillNo", false) == 0)
-                      {
-                        SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='" + Colum.ItemStyle + SplitPrintTable.ItemDefaultCellStyle + "'>", Interaction.IIf(Information.IsDBNull(SplitData.Rows[i]["Bm_No"]), "", SplitData.Rows[i]["Bm_No"])), "</td>")));
-                      }
-                      else if (Operators.CompareString(IdStr, "BillAmount", false) == 0)
-                      {
-                        SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='" + Colum.ItemStyle + SplitPrintTable.ItemDefaultCellStyle + "'>", Interaction.IIf(Information.IsDBNull(SplitData.Rows[i]["Gross"]), "", SplitData.Rows[i]["Gross"])), "</td>")));
-                      }
+                    if (Conversion.Val(SumGross) > Conversion.Val(Advance))
+                    {
+                      SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(Advance), 0, Strings.FormatNumber(Conversion.Val(Advance), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
+                      SplitBalLeft = Conversion.Val(SumGross) - Conversion.Val(Advance);
+                      SplitSum = Conversion.Val(SplitSum) - Conversion.Val(Advance);
+                      Advance = 0d;
+                    }
+                    else
+                    {
+                      SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(SumGross), 0, Strings.FormatNumber(Conversion.Val(SumGross), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
+                      Advance = Conversion.Val(Advance) - Conversion.Val(SumGross);
+                      SplitBalLeft = 0d;
+                      SplitSum = Conversion.Val(SplitSum) - Conversion.Val(SumGross);
                     }
                   }
 
                   SplitTable.AppendLine("</tr>");
-                  OldBillType = SplitBillType;
+                  SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
+                  SplitTable.AppendLine("<td style='text-align:right;border-bottom:1px solid gray;' colspan='" + Conversions.ToString(ColCount - 1) + "'>Balance</td>");
+                  SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right;border-bottom:1px solid gray;'>", Interaction.IIf(Information.IsDBNull(SplitBalLeft), 0, Strings.FormatNumber(Conversion.Val(SplitBalLeft), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
+                  SplitTable.AppendLine("</tr>");
+                }
 
-                  if (i == checked(SplitData.Rows.Count - 1))
+
+                SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
+
+                if (Operators.CompareString(SplitBillType, "PB", false) == 0)
+                {
+                  SplitTable.AppendLine("<td colspan='" + Conversions.ToString(ColCount) + "' style='font-weight:bold;'>PHARMACY CREDIT BILL SUMMARY</td>");
+                }
+                else
+                {
+                  SplitTable.AppendLine("<td colspan='" + Conversions.ToString(ColCount) + "' style='font-weight:bold;'>DIET CREDIT BILL SUMMARY</td>");
+                }
+
+                SplitTable.AppendLine("</tr>");
+              }
+
+              SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
+
+              foreach (PrintField Colum in SplitPrintTable.Fields)
+              {
+                if (Colum.Visible)
+                {
+                  string IdStr = Colum.Id;
+
+                  if (Operators.CompareString(IdStr, "Sl#", false) == 0)
                   {
-                    object SumGross = SplitData.Compute("Sum(Gross)", "Billtype = '" + Conversions.ToString(SplitBillType) + "'");
+                    SplitTable.AppendLine("<td style='" + Colum.ItemStyle + SplitPrintTable.ItemDefaultCellStyle + "'>" + Conversions.ToString(SplitIteration + 1) + "</td>");
+                    SplitIteration = SplitIteration + 1;
+                  }
+                  else if (Operators.CompareString(IdStr, "BillDate", false) == 0)
+                  {
+                    if (!Information.IsDBNull(SplitData.Rows[i]["Bmd_Date"]))
                     {
-                      SplitTable.AppendLine("<tr style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
-                      SplitTable.AppendLine("<td style='text-align:right;border-top:1px solid gray;' colspan='" + Conversions.ToString(ColCount - 1) + "'>Total</td>");
-                      SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right;border-top:1px solid gray;'>", Interaction.IIf(Information.IsDBNull(SumGross), 0, Strings.FormatNumber(Conversion.Val(SumGross), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
-                      SplitTable.AppendLine("</tr>");
-
-                      if (Operators.CompareString(SplitBillType, "PB", false) == 0)
-                      {
-                        SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
-                        SplitTable.AppendLine("<td style='text-align:right' colspan='" + Conversions.ToString(ColCount - 1) + "' >Medicine Return</td>");
-                        SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(PharmSplitReturn), 0, Strings.FormatNumber(Conversion.Val(PharmSplitReturn), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
-                        SplitTable.AppendLine("</tr>");
-                        SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
-                        SplitTable.AppendLine("<td style='text-align:right' colspan='" + Conversions.ToString(ColCount - 1) + "'>Advance</td>");
-
-                        if (Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn)) > Conversion.Val(Advance))
-                        {
-                          SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(Advance), 0, Strings.FormatNumber(Conversion.Val(Advance), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
-                          SplitBalLeft = Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn)) - Conversion.Val(Advance);
-                          SplitSum = Conversion.Val(SplitSum) - Conversion.Val(Advance);
-                          Advance = 0d;
-                        }
-                        else
-                        {
-                          SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(Operators.SubtractObject(SumGross, PharmSplitReturn)), 0, Strings.FormatNumber(Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn)), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
-                          Advance = Conversion.Val(Advance) - Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn));
-                          SplitBalLeft = 0d;
-                          SplitSum = Conversion.Val(SplitSum) - Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn));
-                        }
-                      }
-                      else
-                      {
-                        SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
-                        SplitTable.AppendLine("<td style='text-align:right' colspan='" + Conversions.ToString(ColCount - 1) + "'>Advance</td>");
-
-                        if (Conversion.Val(SumGross) > Conversion.Val(Advance))
-                        {
-                          SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(Advance), 0, Strings.FormatNumber(Conversion.Val(Advance), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
-                          SplitBalLeft = Conversion.Val(SumGross) - Conversion.Val(Advance);
-                          SplitSum = Conversion.Val(SplitSum) - Conversion.Val(Advance);
-                          Advance = 0d;
-                        }
-                        else
-                        {
-                          SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(SumGross), 0, Strings.FormatNumber(Conversion.Val(SumGross), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
-                          Advance = Conversion.Val(Advance) - Conversion.Val(SumGross);
-                          SplitBalLeft = 0d;
-                          SplitSum = Conversion.Val(SplitSum) - Conversion.Val(SumGross);
-                        }
-                      }
-
-                      SplitTable.AppendLine("</tr>");
-                      SplitTable.AppendLine("<tr style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
-                      SplitTable.AppendLine("<td style='text-align:right' colspan='" + Conversions.ToString(ColCount - 1) + "'>Balance</td>");
-                      SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(SplitBalLeft), 0, Strings.FormatNumber(Conversion.Val(SplitBalLeft), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
-                      SplitTable.AppendLine("</tr>");
+                      DateTime BillDate = Conversions.ToDate(SplitData.Rows[i]["Bmd_Date"]);
+                      SplitTable.AppendLine("<td style='" + Colum.ItemStyle + SplitPrintTable.ItemDefaultCellStyle + "'>" + BillDate.ToString("dd/MM/yyyy", System.Globalization.DateTimeFormatInfo.InvariantInfo) + "</td>");
                     }
                   }
+                  else if (Operators.CompareString(IdStr, "BillNo", false) == 0)
+                  {
+                    SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='" + Colum.ItemStyle + SplitPrintTable.ItemDefaultCellStyle + "'>", Interaction.IIf(Information.IsDBNull(SplitData.Rows[i]["Bm_No"]), "", SplitData.Rows[i]["Bm_No"])), "</td>")));
+                  }
+                  else if (Operators.CompareString(IdStr, "BillAmount", false) == 0)
+                  {
+                    SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='" + Colum.ItemStyle + SplitPrintTable.ItemDefaultCellStyle + "'>", Interaction.IIf(Information.IsDBNull(SplitData.Rows[i]["Gross"]), "", SplitData.Rows[i]["Gross"])), "</td>")));
+                  }
                 }
+              }
+
+              SplitTable.AppendLine("</tr>");
+              OldBillType = SplitBillType;
+
+              if (i == SplitData.Rows.Count - 1)
+              {
+                object SumGross = SplitData.Compute("Sum(Gross)", "Billtype = '" + Conversions.ToString(SplitBillType) + "'");
+                SplitTable.AppendLine("<tr style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
+                SplitTable.AppendLine("<td style='text-align:right;border-top:1px solid gray;' colspan='" + Conversions.ToString(ColCount - 1) + "'>Total</td>");
+                SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right;border-top:1px solid gray;'>", Interaction.IIf(Information.IsDBNull(SumGross), 0, Strings.FormatNumber(Conversion.Val(SumGross), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
+                SplitTable.AppendLine("</tr>");
+
+                if (Operators.CompareString(SplitBillType, "PB", false) == 0)
+                {
+                  SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
+                  SplitTable.AppendLine("<td style='text-align:right' colspan='" + Conversions.ToString(ColCount - 1) + "' >Medicine Return</td>");
+                  SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(PharmSplitReturn), 0, Strings.FormatNumber(Conversion.Val(PharmSplitReturn), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
+                  SplitTable.AppendLine("</tr>");
+                  SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
+                  SplitTable.AppendLine("<td style='text-align:right' colspan='" + Conversions.ToString(ColCount - 1) + "'>Advance</td>");
+
+                  if (Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn)) > Conversion.Val(Advance))
+                  {
+                    SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(Advance), 0, Strings.FormatNumber(Conversion.Val(Advance), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
+                    SplitBalLeft = Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn)) - Conversion.Val(Advance);
+                    SplitSum = Conversion.Val(SplitSum) - Conversion.Val(Advance);
+                    Advance = 0d;
+                  }
+                  else
+                  {
+                    SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(Operators.SubtractObject(SumGross, PharmSplitReturn)), 0, Strings.FormatNumber(Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn)), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
+                    Advance = Conversion.Val(Advance) - Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn));
+                    SplitBalLeft = 0d;
+                    SplitSum = Conversion.Val(SplitSum) - Conversion.Val(Operators.SubtractObject(SumGross, PharmSplitReturn));
+                  }
+                }
+                else
+                {
+                  SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
+                  SplitTable.AppendLine("<td style='text-align:right' colspan='" + Conversions.ToString(ColCount - 1) + "'>Advance</td>");
+
+                  if (Conversion.Val(SumGross) > Conversion.Val(Advance))
+                  {
+                    SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(Advance), 0, Strings.FormatNumber(Conversion.Val(Advance), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
+                    SplitBalLeft = Conversion.Val(SumGross) - Conversion.Val(Advance);
+                    SplitSum = Conversion.Val(SplitSum) - Conversion.Val(Advance);
+                    Advance = 0d;
+                  }
+                  else
+                  {
+                    SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(SumGross), 0, Strings.FormatNumber(Conversion.Val(SumGross), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
+                    Advance = Conversion.Val(Advance) - Conversion.Val(SumGross);
+                    SplitBalLeft = 0d;
+                    SplitSum = Conversion.Val(SplitSum) - Conversion.Val(SumGross);
+                  }
+                }
+
+                SplitTable.AppendLine("</tr>");
+                SplitTable.AppendLine("<tr style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
+                SplitTable.AppendLine("<td style='text-align:right' colspan='" + Conversions.ToString(ColCount - 1) + "'>Balance</td>");
+                SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right'>", Interaction.IIf(Information.IsDBNull(SplitBalLeft), 0, Strings.FormatNumber(Conversion.Val(SplitBalLeft), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
+                SplitTable.AppendLine("</tr>");
               }
             }
 
@@ -1402,111 +1349,100 @@ public partial class IP_PrintDisbill : Page
         }
 
         if (Gstsplit)
-
         {
           if (!ReferenceEquals(TaxPrintTable, null))
           {
+            DataTable DYDataTable;
+            DYDataTable = IpDischargeBillBLL.DischargeBillForDetailPrint(slno, ipno, "", "", false, false, false, "", "N", "N", "", false, false, false, false, false);
+
+            TaxTable.AppendLine("<table id='tblTaxList'  cellspacing='0' cellpadding='0' style='" + TaxPrintTable.TableStyle + "'>");
+            TaxTable.AppendLine("<thead>");
+            TaxTable.AppendLine("      <tr style='" + TaxPrintTable.HeaderRowStyle + "' >");
+
+            foreach (PrintField head in TaxPrintTable.Fields)
             {
-              DataTable DYDataTable;
-              DYDataTable = IpDischargeBillBLL.DischargeBillForDetailPrint(slno, ipno, "", "", false, false, false, "", "N", "N", "", false, false, false, false, false);
-
-              TaxTable.AppendLine("<table id='tblTaxList'  cellspacing='0' cellpadding='0' style='" + TaxPrintTable.TableStyle + "'>");
-              TaxTable.AppendLine("<thead>");
-              TaxTable.AppendLine("      <tr style='" + TaxPrintTable.HeaderRowStyle + "' >");
-
-              foreach (PrintField head in TaxPrintTable.Fields)
+              if (head.Visible)
               {
-                if (head.Visible)
+                string IdStr = head.Id;
+
+                if (Operators.CompareString(IdStr, "Tax%", false) == 0)
                 {
-                  string IdStr = head.Id;
+                  TaxTable.AppendLine("<th style='" + head.HeaderStyle + TaxPrintTable.HeaderDefaultCellStyle + "'>" + head.Title + "</th>");
+                }
+                else if (Operators.CompareString(IdStr, "Taxamount", false) == 0)
+                {
+                  TaxTable.AppendLine("<th style='" + head.HeaderStyle + TaxPrintTable.HeaderDefaultCellStyle + "'>" + head.Title + "</th>");
+                }
+                else if (Operators.CompareString(IdStr, "Cgst", false) == 0)
+                {
+                  TaxTable.AppendLine("<th style='" + head.HeaderStyle + TaxPrintTable.HeaderDefaultCellStyle + "'>" + head.Title + "</th>");
+                }
+                else if (Operators.CompareString(IdStr, "Sgst", false) == 0)
+                {
+                  TaxTable.AppendLine("<th style='" + head.HeaderStyle + TaxPrintTable.HeaderDefaultCellStyle + "'>" + head.Title + "</th>");
+                }
+                else if (Operators.CompareString(IdStr, "Total", false) == 0)
+                {
+                  TaxTable.AppendLine("<th style='" + head.HeaderStyle + TaxPrintTable.HeaderDefaultCellStyle + "'>" + head.Title + "</th>");
+                }
+              }
+            }
+
+            TaxTable.AppendLine("      </tr>");
+            TaxTable.AppendLine("     </thead>");
+            TaxTable.AppendLine("     <tbody>");
+
+
+            // Get Tax code and Description from master
+            DataTable TaxMstDT = new DataTable();
+            var PharmacyStoreBLL = new Datamate.Mediware.CAS.Domain.PharmacyStoreBLL();
+            TaxMstDT = PharmacyStoreBLL.GetTax("");
+            for (cnt = 0; cnt <= TaxMstDT.Rows.Count - 1; cnt++)
+            {
+              string TaxCode = Conversions.ToString(TaxMstDT.Rows[cnt]["Tx_Code"]);
+
+              // Get Taxable Amount and Tax Amount against Tax Code
+              DataRow[] filterRows = DYDataTable.Select("Tx_Code='" + TaxCode + "'");
+              TaxTable.AppendLine("      <tr  style='" + TaxPrintTable.ItemRowStyle + "'>");
+              foreach (PrintField Row in TaxPrintTable.Fields)
+              {
+                if (Row.Visible && filterRows.Length > 0)
+                {
+                  string IdStr = Row.Id;
 
                   if (Operators.CompareString(IdStr, "Tax%", false) == 0)
                   {
-                    TaxTable.AppendLine("<th style='" + head.HeaderStyle + TaxPrintTable.HeaderDefaultCellStyle + "'>" + head.Title + "</th>");
+                    TaxTable.AppendLine("<td style='" + Row.ItemStyle + TaxPrintTable.ItemDefaultCellStyle + "'>" + filterRows[0]["Taxper"].ToString() + "%</td>");
                   }
                   else if (Operators.CompareString(IdStr, "Taxamount", false) == 0)
                   {
-                    TaxTable.AppendLine("<th style='" + head.HeaderStyle + TaxPrintTable.HeaderDefaultCellStyle + "'>" + head.Title + "</th>");
+                    object Total = DYDataTable.Compute("sum(Taxable)", "Tx_Code = '" + TaxCode + "'");
+                    TaxTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='" + Row.ItemStyle + TaxPrintTable.ItemDefaultCellStyle + "'>", Interaction.IIf(Information.IsDBNull(Total), 0, Strings.FormatNumber(Conversion.Val(Total), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
                   }
                   else if (Operators.CompareString(IdStr, "Cgst", false) == 0)
                   {
-                    TaxTable.AppendLine("<th style='" + head.HeaderStyle + TaxPrintTable.HeaderDefaultCellStyle + "'>" + head.Title + "</th>");
+                    object CgstAmt = DYDataTable.Compute("sum(Cgst)", "Tx_Code = '" + TaxCode + "'");
+                    TaxTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='" + Row.ItemStyle + TaxPrintTable.ItemDefaultCellStyle + "'>", Interaction.IIf(Information.IsDBNull(CgstAmt), 0, Strings.FormatNumber(Conversion.Val(CgstAmt), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
                   }
                   else if (Operators.CompareString(IdStr, "Sgst", false) == 0)
                   {
-                    TaxTable.AppendLine("<th style='" + head.HeaderStyle + TaxPrintTable.HeaderDefaultCellStyle + "'>" + head.Title + "</th>");
+                    object SgstAmt = DYDataTable.Compute("sum(Sgst)", "Tx_Code = '" + TaxCode + "'");
+                    TaxTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='" + Row.ItemStyle + TaxPrintTable.ItemDefaultCellStyle + "'>", Interaction.IIf(Information.IsDBNull(SgstAmt), 0, Strings.FormatNumber(Conversion.Val(SgstAmt), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
                   }
                   else if (Operators.CompareString(IdStr, "Total", false) == 0)
                   {
-                    TaxTable.AppendLine("<th style='" + head.HeaderStyle + TaxPrintTable.HeaderDefaultCellStyle + "'>" + head.Title + "</th>");
+                    object Tottax = DYDataTable.Compute("sum(Tottax)", "Tx_Code = '" + TaxCode + "'");
+                    TaxTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='" + Row.ItemStyle + TaxPrintTable.ItemDefaultCellStyle + "'>", Interaction.IIf(Information.IsDBNull(Tottax), 0, Strings.FormatNumber(Conversion.Val(Tottax), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
                   }
                 }
               }
 
-              TaxTable.AppendLine("      </tr>");
-              TaxTable.AppendLine("     </thead>");
-              TaxTable.AppendLine("     <tbody>");
-
-
-              // Get Tax code and Description from master
-              DataTable TaxMstDT = new DataTable();
-              var PharmacyStoreBLL = new Datamate.Mediware.CAS.Domain.PharmacyStoreBLL();
-              TaxMstDT = PharmacyStoreBLL.GetTax("");
-              {
-                var LastTaxIndex = TaxMstDT.Rows.Count - 1;
-                checked
-                {
-                  for (cnt = 0; cnt <= LastTaxIndex; cnt++)
-                  {
-                    string TaxCode = Conversions.ToString(TaxMstDT.Rows[cnt]["Tx_Code"]);
-
-                    // Get Taxable Amount and Tax Amount against Tax Code
-                    DataRow[] filterRows = DYDataTable.Select("Tx_Code='" + TaxCode + "'");
-                    TaxTable.AppendLine("      <tr  style='" + TaxPrintTable.ItemRowStyle + "'>");
-                    {
-                      foreach (PrintField Row in TaxPrintTable.Fields)
-                      {
-                        if (Row.Visible && filterRows.Length > 0)
-                        {
-                          string IdStr = Row.Id;
-
-                          if (Operators.CompareString(IdStr, "Tax%", false) == 0)
-                          {
-                            TaxTable.AppendLine("<td style='" + Row.ItemStyle + TaxPrintTable.ItemDefaultCellStyle + "'>" + filterRows[0]["Taxper"].ToString() + "%</td>");
-                          }
-                          else if (Operators.CompareString(IdStr, "Taxamount", false) == 0)
-                          {
-                            object Total = DYDataTable.Compute("sum(Taxable)", "Tx_Code = '" + TaxCode + "'");
-                            TaxTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='" + Row.ItemStyle + TaxPrintTable.ItemDefaultCellStyle + "'>", Interaction.IIf(Information.IsDBNull(Total), 0, Strings.FormatNumber(Conversion.Val(Total), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
-                          }
-                          else if (Operators.CompareString(IdStr, "Cgst", false) == 0)
-                          {
-                            object CgstAmt = DYDataTable.Compute("sum(Cgst)", "Tx_Code = '" + TaxCode + "'");
-                            TaxTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='" + Row.ItemStyle + TaxPrintTable.ItemDefaultCellStyle + "'>", Interaction.IIf(Information.IsDBNull(CgstAmt), 0, Strings.FormatNumber(Conversion.Val(CgstAmt), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
-                          }
-                          else if (Operators.CompareString(IdStr, "Sgst", false) == 0)
-                          {
-                            object SgstAmt = DYDataTable.Compute("sum(Sgst)", "Tx_Code = '" + TaxCode + "'");
-                            TaxTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='" + Row.ItemStyle + TaxPrintTable.ItemDefaultCellStyle + "'>", Interaction.IIf(Information.IsDBNull(SgstAmt), 0, Strings.FormatNumber(Conversion.Val(SgstAmt), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
-                          }
-                          else if (Operators.CompareString(IdStr, "Total", false) == 0)
-                          {
-                            object Tottax = DYDataTable.Compute("sum(Tottax)", "Tx_Code = '" + TaxCode + "'");
-                            TaxTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='" + Row.ItemStyle + TaxPrintTable.ItemDefaultCellStyle + "'>", Interaction.IIf(Information.IsDBNull(Tottax), 0, Strings.FormatNumber(Conversion.Val(Tottax), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
-                          }
-                        }
-                      }
-                    }
-
-                    TaxTable.AppendLine("</tr>");
-                  }
-                }
-              }
-
-              TaxTable.Append("</tbody>");
-              TaxTable.Append("</table>");
-              HTMLstr = HTMLstr.Replace("[Item Tax]", TaxTable.ToString());
+              TaxTable.AppendLine("</tr>");
             }
+
+            TaxTable.Append("</tbody>");
+            TaxTable.Append("</table>");
+            HTMLstr = HTMLstr.Replace("[Item Tax]", TaxTable.ToString());
           }
         }
         else
@@ -1563,10 +1499,7 @@ public partial class IP_PrintDisbill : Page
 
         PDFGenerator.DebugMode = false;
 
-        checked
-        {
-          IpDischargeBillBLL.UpdateBillForPrint(slno, "S", SummaryCount + 1);
-        }
+        IpDischargeBillBLL.UpdateBillForPrint(slno, "S", SummaryCount + 1);
       }
       catch (Exception ex)
       {
