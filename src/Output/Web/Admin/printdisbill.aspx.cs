@@ -132,16 +132,13 @@ public partial class IP_PrintDisbill : Page
 
         DataTable DisData = IpDischargeBillBLL.SearchResult(slno, "", "S", HideHead, BystanderRents, SplitBill);
         string MHC_GST = "";
-        DataTable DtrPharmacyDetails = new DataTable();
 
-        var HospitalDto = new HospitalDto();
         var HospitalBLL = new HospitalBLL();
         var HospitalCriteria = new Criteria();
-        HospitalDto = HospitalBLL.Retrieve(HospitalCriteria).ElementAtOrDefault(0);
+        var HospitalDto = HospitalBLL.Retrieve(HospitalCriteria).ElementAtOrDefault(0);
         decimalcount = Convert.ToInt32(Convert.ToDecimal(HospitalDto.HospitalDecimal));
 
-        DataTable TaxSetting = new DataTable();
-        TaxSetting = HospitalBLL.GetTaxSettings(Conversions.ToString(Session["HoCode"]));
+        DataTable TaxSetting = HospitalBLL.GetTaxSettings(Conversions.ToString(Session["HoCode"]));
 
         if (HTMLstr.Contains("[GroupBy=O]"))
         {
@@ -164,10 +161,9 @@ public partial class IP_PrintDisbill : Page
           GroupCode = "C";
         }
 
-        DtrPharmacyDetails = IpDischargeBillBLL.PharmacyDataForSummaryPrint(slno, GroupCode);
+        DataTable DtrPharmacyDetails = IpDischargeBillBLL.PharmacyDataForSummaryPrint(slno, GroupCode);
 
-        DataTable Lab = new DataTable();
-        Lab = IpDischargeBillBLL.LabGrossRefundForDetailPrint(slno, Conversions.ToString(DisData.Rows[0]["IP_NO"]));
+        DataTable Lab = IpDischargeBillBLL.LabGrossRefundForDetailPrint(slno, Conversions.ToString(DisData.Rows[0]["IP_NO"]));
 
         if (Lab.Rows.Count > 0)
         {
@@ -263,9 +259,8 @@ public partial class IP_PrintDisbill : Page
           DischargeOrderDate = Conversions.ToDate(DisData.Rows[0]["DMD_DATE"]);
         }
 
-        DataTable DeathDataTable = new DataTable();
         string wstr = "  DEATHREGMAST.pt_no= '" + DisData.Rows[0]["PT_NO"].ToString().Replace("'", "''") + "' ";
-        DeathDataTable = new IPAdmissionBLL().SerachDeathEntry("", wstr);
+        DataTable DeathDataTable = new IPAdmissionBLL().SerachDeathEntry("", wstr);
 
         if (DeathDataTable.Rows.Count > 0)
         {
@@ -389,8 +384,7 @@ public partial class IP_PrintDisbill : Page
           HTMLstr = HTMLstr.Replace("[PANCARD]", PanCardNumber);
         }
 
-        DataTable DTcUST = new DataTable();
-        DTcUST = IpDischargeBillBLL.AllocationCustomer(slno, Conversions.ToString(DisData.Rows[0]["IP_NO"]));
+        DataTable DTcUST = IpDischargeBillBLL.AllocationCustomer(slno, Conversions.ToString(DisData.Rows[0]["IP_NO"]));
 
         if (DTcUST.Rows.Count > 0)
         {
@@ -516,8 +510,7 @@ public partial class IP_PrintDisbill : Page
 
         if (HTMLstr.IndexOf("[SchemeDiscCategory]") != -1 & Operators.CompareString(DisData.Rows[0]["Sc_Code"].ToString(), "", false) != 0)
         {
-          DataTable SchemeDiscCategory = new DataTable();
-          SchemeDiscCategory = IpDischargeBillBLL.GetDiscountCategory(DisData.Rows[0]["Sc_Code"].ToString());
+          DataTable SchemeDiscCategory = IpDischargeBillBLL.GetDiscountCategory(DisData.Rows[0]["Sc_Code"].ToString());
 
           if (SchemeDiscCategory.Rows.Count > 0)
           {
@@ -531,11 +524,10 @@ public partial class IP_PrintDisbill : Page
           }
         }
 
-        DataTable DtPriv = new DataTable();
         var BLLMenu = new MenuBLL();
         bool isOriginalDischargePrint;
         isOriginalDischargePrint = false;
-        DtPriv = BLLMenu.GetUserMenuData(Conversions.ToString(Session["HoCode"]), Conversions.ToString(Session["UserCode"]), Conversions.ToString(Session["UserName"]), "IP", "S", "");
+        DataTable DtPriv = BLLMenu.GetUserMenuData(Conversions.ToString(Session["HoCode"]), Conversions.ToString(Session["UserCode"]), Conversions.ToString(Session["UserName"]), "IP", "S", "");
 
         if (DtPriv.Rows.Count > 0)
         {
@@ -583,8 +575,7 @@ public partial class IP_PrintDisbill : Page
 
 
         bool IsInsurance = false;
-        DataTable DataTable2 = new DataTable();
-        DataTable2 = IpDischargeBillBLL.GetPatientInsurance(ipno, Session["HoCode"].ToString());
+        DataTable DataTable2 = IpDischargeBillBLL.GetPatientInsurance(ipno, Session["HoCode"].ToString());
 
         if (DataTable2.Rows.Count > 0)
         {
@@ -618,8 +609,7 @@ public partial class IP_PrintDisbill : Page
         }
 
         var ApproximateBLL = new ApproximateBLL();
-        DataTable DataTable3 = new DataTable();
-        DataTable3 = ApproximateBLL.GetIPParamDetails(Conversions.ToString(Session["HoCode"]));
+        DataTable DataTable3 = ApproximateBLL.GetIPParamDetails(Conversions.ToString(Session["HoCode"]));
 
         if (DataTable3.Rows.Count > 0)
         {
@@ -758,8 +748,7 @@ public partial class IP_PrintDisbill : Page
         HTMLstr = HTMLstr.Replace("[Cash In Words]", _genFun.NumberToWords(Convert.ToDecimal(Math.Abs(PTPayable)), decimalcount, currencyName, currencyCoin));
         HTMLstr = HTMLstr.Replace("[ClaimInWords]", _genFun.NumberToWords(Convert.ToDecimal(Claim), decimalcount, currencyName, currencyCoin));
 
-        DataTable Receipt = new DataTable();
-        Receipt = IpDischargeBillBLL.GetReceiptdetails(slno);
+        DataTable Receipt = IpDischargeBillBLL.GetReceiptdetails(slno);
         double discount = 0d;
         decimal toBillAmount;
         decimal BalAmount = 0m;
@@ -788,8 +777,7 @@ public partial class IP_PrintDisbill : Page
 
           if (HTMLstr.IndexOf("[IPReceiptDiscCategory]") != -1 & Conversion.Val(Receipt.Rows[0]["Discount"].ToString()) > 0d)
           {
-            DataTable dropDown1Data = new DataTable();
-            dropDown1Data = IpDischargeBillBLL.GetReceiptDiscountCategory(slno);
+            DataTable dropDown1Data = IpDischargeBillBLL.GetReceiptDiscountCategory(slno);
 
             if (dropDown1Data.Rows.Count > 0)
             {
@@ -879,15 +867,12 @@ public partial class IP_PrintDisbill : Page
 
         HTMLstr = HTMLstr.Replace("[OtherReturn]", Strings.FormatNumber(LabReturn, decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault));
         // Process the HTML String to extract tables 
-        PrintTableList Printtables = new PrintTableList();
-        Printtables = _genFun.GetPrintTable(HTMLstr);
-        PrintTable ItemTable = new PrintTable();
+        PrintTableList Printtables = _genFun.GetPrintTable(HTMLstr);
         // With clause used for setting the header style for Items Table.
 
-        ItemTable = Printtables.GetPrintTable("[Item List]");
-        PrintTable TaxPrintTable = new PrintTable();
+        PrintTable ItemTable = Printtables.GetPrintTable("[Item List]");
 
-        TaxPrintTable = Printtables.GetPrintTable("[Item Tax]");
+        PrintTable TaxPrintTable = Printtables.GetPrintTable("[Item Tax]");
         HTMLTable.AppendLine("<table id='tblproList'  cellspacing='0' cellpadding='1' style='" + ItemTable.TableStyle + "'>");
 
 
@@ -1111,15 +1096,13 @@ public partial class IP_PrintDisbill : Page
             }
           }
 
-          DataTable SplitData = new DataTable();
-          SplitData = IpDischargeBillBLL.GetSplitBillDetails(slno);
+          DataTable SplitData = IpDischargeBillBLL.GetSplitBillDetails(slno);
 
           if (SplitData.Rows.Count > 0)
           {
             int SplitIteration = 0;
-            PrintTable SplitPrintTable = new PrintTable();
 
-            SplitPrintTable = Printtables.GetPrintTable("[Item Split]");
+            PrintTable SplitPrintTable = Printtables.GetPrintTable("[Item Split]");
             int ColCount;
 
             ColCount = SplitPrintTable.Fields.Count;
@@ -1394,9 +1377,8 @@ public partial class IP_PrintDisbill : Page
 
 
             // Get Tax code and Description from master
-            DataTable TaxMstDT = new DataTable();
             var PharmacyStoreBLL = new Datamate.Mediware.CAS.Domain.PharmacyStoreBLL();
-            TaxMstDT = PharmacyStoreBLL.GetTax("");
+            DataTable TaxMstDT = PharmacyStoreBLL.GetTax("");
             for (cnt = 0; cnt <= TaxMstDT.Rows.Count - 1; cnt++)
             {
               string TaxCode = Conversions.ToString(TaxMstDT.Rows[cnt]["Tx_Code"]);
