@@ -113,7 +113,7 @@ public partial class IP_PrintDisbill : Page
 
         if (Gstsplit)
         {
-          HTMLstr = HTMLstr.Replace("[taxamount]", Conversions.ToString(0));
+          HTMLstr = HTMLstr.Replace("[taxamount]", "0");
         }
 
         bool BystanderRents = false;
@@ -136,7 +136,7 @@ public partial class IP_PrintDisbill : Page
         var HospitalBLL = new HospitalBLL();
         var HospitalCriteria = new Criteria();
         var HospitalDto = HospitalBLL.Retrieve(HospitalCriteria).ElementAtOrDefault(0);
-        decimalcount = Convert.ToInt32(Convert.ToDecimal(HospitalDto.HospitalDecimal));
+        decimalcount = HospitalDto.HospitalDecimal;
 
         DataTable TaxSetting = HospitalBLL.GetTaxSettings(Conversions.ToString(Session["HoCode"]));
 
@@ -838,7 +838,7 @@ public partial class IP_PrintDisbill : Page
         }
 
 
-        if (Convert.ToDecimal(BillSettFlag) > 0m & Convert.ToDouble(BillSettFlag) <= Convert.ToDouble(toBillAmount) - Advance)
+        if (BillSettFlag > 0m & Convert.ToDouble(BillSettFlag) <= Convert.ToDouble(toBillAmount) - Advance)
         {
           // Replace the Bill Balance and the Balance to be settle
           BalAmount = Conversions.ToDecimal(Strings.FormatNumber(Convert.ToDouble(toBillAmount) - Advance - Convert.ToDouble(BillSettFlag), -1, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault));
@@ -1153,7 +1153,7 @@ public partial class IP_PrintDisbill : Page
 
                 if (i != 0)
                 {
-                  object SumGross = SplitData.Compute("Sum(Gross)", "Billtype = '" + Conversions.ToString(OldBillType) + "'");
+                  object SumGross = SplitData.Compute("Sum(Gross)", "Billtype = '" + OldBillType + "'");
                   SplitTable.AppendLine("<tr  style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
                   SplitTable.AppendLine("<td style='text-align:right;border-top:1px solid gray;' colspan='" + Conversions.ToString(ColCount - 1) + "'>Total</td>");
                   SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right;border-top:1px solid gray;'>", Interaction.IIf(Information.IsDBNull(SumGross), 0, Strings.FormatNumber(Conversion.Val(SumGross), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
@@ -1265,7 +1265,7 @@ public partial class IP_PrintDisbill : Page
 
               if (i == SplitData.Rows.Count - 1)
               {
-                object SumGross = SplitData.Compute("Sum(Gross)", "Billtype = '" + Conversions.ToString(SplitBillType) + "'");
+                object SumGross = SplitData.Compute("Sum(Gross)", "Billtype = '" + SplitBillType + "'");
                 SplitTable.AppendLine("<tr style='" + SplitPrintTable.ItemRowStyle + " height:20px;' >");
                 SplitTable.AppendLine("<td style='text-align:right;border-top:1px solid gray;' colspan='" + Conversions.ToString(ColCount - 1) + "'>Total</td>");
                 SplitTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='text-align:right;border-top:1px solid gray;'>", Interaction.IIf(Information.IsDBNull(SumGross), 0, Strings.FormatNumber(Conversion.Val(SumGross), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
@@ -1429,7 +1429,7 @@ public partial class IP_PrintDisbill : Page
         }
         else
         {
-          HTMLstr = HTMLstr.Replace("[taxamountslab]", Conversions.ToString(0));
+          HTMLstr = HTMLstr.Replace("[taxamountslab]", "0");
         }
 
 
