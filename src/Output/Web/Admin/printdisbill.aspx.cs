@@ -35,7 +35,7 @@ public partial class IP_PrintDisbill : Page
     {
       try
       {
-        DataTable DataTable;
+        DataTable CurrencyData;
         string HTMLstr;
         string currencyName = "";
         string currencyCoin = "";
@@ -70,18 +70,18 @@ public partial class IP_PrintDisbill : Page
         double SplitBalLeft = 0d;
         int srNo = 0;
         int cnt;
-        string Desc = "";
+        string LastHeadCode = "";
         string OldBillType = null;
         StringBuilder HTMLTable = new StringBuilder();
         StringBuilder SplitTable = new StringBuilder();
         StringBuilder TaxTable = new StringBuilder();
 
-        DataTable = new OPBillBLL().GetCurrencyAsDt();
+        CurrencyData = new OPBillBLL().GetCurrencyAsDt();
 
-        if (DataTable.Rows.Count > 0)
+        if (CurrencyData.Rows.Count > 0)
         {
-          currencyName = Conversions.ToString(Operators.ConcatenateObject(DataTable.Rows[0]["CURRANCY"], ""));
-          currencyCoin = Conversions.ToString(Operators.ConcatenateObject(DataTable.Rows[0]["COINNOTATION"], ""));
+          currencyName = Conversions.ToString(Operators.ConcatenateObject(CurrencyData.Rows[0]["CURRANCY"], ""));
+          currencyCoin = Conversions.ToString(Operators.ConcatenateObject(CurrencyData.Rows[0]["COINNOTATION"], ""));
         }
 
         spTitle.InnerText = "";
@@ -250,7 +250,7 @@ public partial class IP_PrintDisbill : Page
         }
 
 
-        DateTime OpDate = Conversions.ToDate(DisData.Rows[0]["IPD_DATE"]);
+        DateTime AdmissionDate = Conversions.ToDate(DisData.Rows[0]["IPD_DATE"]);
         DateTime DischargeDate = Conversions.ToDate(DisData.Rows[0]["IPD_DISC"]);
 
         DateTime DischargeOrderDate = default(DateTime);
@@ -311,7 +311,7 @@ public partial class IP_PrintDisbill : Page
 
 
         HTMLstr = HTMLstr.Replace("[PatientNumber]", DisData.Rows[0]["PT_NO"].ToString());
-        HTMLstr = HTMLstr.Replace("[AdmissionDate]", OpDate.ToString("dd/MM/yyyy hh:mm:ss tt", System.Globalization.DateTimeFormatInfo.InvariantInfo));
+        HTMLstr = HTMLstr.Replace("[AdmissionDate]", AdmissionDate.ToString("dd/MM/yyyy hh:mm:ss tt", System.Globalization.DateTimeFormatInfo.InvariantInfo));
 
         if (!(DisData.Rows[0]["DMD_DATE"] is DBNull))
         {
@@ -384,11 +384,11 @@ public partial class IP_PrintDisbill : Page
           HTMLstr = HTMLstr.Replace("[PANCARD]", PanCardNumber);
         }
 
-        DataTable DTcUST = IpDischargeBillBLL.AllocationCustomer(slno, Conversions.ToString(DisData.Rows[0]["IP_NO"]));
+        DataTable DtCust = IpDischargeBillBLL.AllocationCustomer(slno, Conversions.ToString(DisData.Rows[0]["IP_NO"]));
 
-        if (DTcUST.Rows.Count > 0)
+        if (DtCust.Rows.Count > 0)
         {
-          if (Information.IsDBNull(DTcUST.Rows[0]["CUC_NAME"]))
+          if (Information.IsDBNull(DtCust.Rows[0]["CUC_NAME"]))
           {
             HTMLstr = HTMLstr.Replace("[Customer]", "0");
           }
@@ -396,38 +396,38 @@ public partial class IP_PrintDisbill : Page
           {
             string Add1 = "";
 
-            if (Operators.CompareString(DTcUST.Rows[0]["CUC_ADD1"].ToString(), "", false) != 0)
+            if (Operators.CompareString(DtCust.Rows[0]["CUC_ADD1"].ToString(), "", false) != 0)
             {
-              Add1 = DTcUST.Rows[0]["CUC_ADD1"].ToString();
+              Add1 = DtCust.Rows[0]["CUC_ADD1"].ToString();
             }
 
-            if (Operators.CompareString(DTcUST.Rows[0]["CUC_ADD2"].ToString(), "", false) != 0)
+            if (Operators.CompareString(DtCust.Rows[0]["CUC_ADD2"].ToString(), "", false) != 0)
             {
               if (Operators.CompareString(Add1, "", false) != 0)
               {
                 Add1 = Add1 + ",";
               }
 
-              Add1 = Add1 + DTcUST.Rows[0]["CUC_ADD2"].ToString();
+              Add1 = Add1 + DtCust.Rows[0]["CUC_ADD2"].ToString();
             }
 
             if (wFORMAT)
             {
-              HTMLstr = HTMLstr.Replace("[Customer]", Strings.StrConv(DTcUST.Rows[0]["CUC_NAME"].ToString(), VbStrConv.Uppercase, 0));
+              HTMLstr = HTMLstr.Replace("[Customer]", Strings.StrConv(DtCust.Rows[0]["CUC_NAME"].ToString(), VbStrConv.Uppercase, 0));
               HTMLstr = HTMLstr.Replace("[CustomerAddr]", Strings.StrConv(Add1, VbStrConv.Uppercase, 0));
             }
             else
             {
-              HTMLstr = HTMLstr.Replace("[Customer]", Strings.StrConv(DTcUST.Rows[0]["CUC_NAME"].ToString(), VbStrConv.ProperCase, 0));
+              HTMLstr = HTMLstr.Replace("[Customer]", Strings.StrConv(DtCust.Rows[0]["CUC_NAME"].ToString(), VbStrConv.ProperCase, 0));
               HTMLstr = HTMLstr.Replace("[CustomerAddr]", Strings.StrConv(Add1, VbStrConv.ProperCase, 0));
             }
 
-            HTMLstr = HTMLstr.Replace("[CustGst]", DTcUST.Rows[0]["Cuc_Gstin"].ToString());
+            HTMLstr = HTMLstr.Replace("[CustGst]", DtCust.Rows[0]["Cuc_Gstin"].ToString());
 
             if (Operators.CompareString(DisData.Rows[0]["DMC_CACR"].ToString(), "Credit", false) == 0 & Operators.CompareString(MHC_GST, "N", false) != 0)
             {
               HTMLstr = HTMLstr.Replace("[CusttinNo]", "Customer Reg. No");
-              HTMLstr = HTMLstr.Replace("[CustTinval]", DTcUST.Rows[0]["Cuc_Gstin"].ToString());
+              HTMLstr = HTMLstr.Replace("[CustTinval]", DtCust.Rows[0]["Cuc_Gstin"].ToString());
             }
             else
             {
@@ -575,26 +575,26 @@ public partial class IP_PrintDisbill : Page
 
 
         bool IsInsurance = false;
-        DataTable DataTable2 = IpDischargeBillBLL.GetPatientInsurance(ipno, Session["HoCode"].ToString());
+        DataTable InsuranceData = IpDischargeBillBLL.GetPatientInsurance(ipno, Session["HoCode"].ToString());
 
-        if (DataTable2.Rows.Count > 0)
+        if (InsuranceData.Rows.Count > 0)
         {
           IsInsurance = true;
 
           if (wFORMAT)
           {
-            HTMLstr = HTMLstr.Replace("[insurance]", Conversions.ToString(Interaction.IIf(Information.IsDBNull(DataTable2.Rows[0]["inc_desc"]), "", Strings.StrConv(DataTable2.Rows[0]["inc_desc"].ToString(), VbStrConv.Uppercase, 0))));
-            HTMLstr = HTMLstr.Replace("[PolicyName]", Conversions.ToString(Interaction.IIf(Information.IsDBNull(DataTable2.Rows[0]["POC_NAME"]), "", Strings.StrConv(DataTable2.Rows[0]["POC_NAME"].ToString(), VbStrConv.Uppercase, 0))));
-            HTMLstr = HTMLstr.Replace("[TPAName]", Conversions.ToString(Interaction.IIf(Information.IsDBNull(DataTable2.Rows[0]["TPA_NAME"]), "", Strings.StrConv(DataTable2.Rows[0]["TPA_NAME"].ToString(), VbStrConv.Uppercase, 0))));
+            HTMLstr = HTMLstr.Replace("[insurance]", Conversions.ToString(Interaction.IIf(Information.IsDBNull(InsuranceData.Rows[0]["inc_desc"]), "", Strings.StrConv(InsuranceData.Rows[0]["inc_desc"].ToString(), VbStrConv.Uppercase, 0))));
+            HTMLstr = HTMLstr.Replace("[PolicyName]", Conversions.ToString(Interaction.IIf(Information.IsDBNull(InsuranceData.Rows[0]["POC_NAME"]), "", Strings.StrConv(InsuranceData.Rows[0]["POC_NAME"].ToString(), VbStrConv.Uppercase, 0))));
+            HTMLstr = HTMLstr.Replace("[TPAName]", Conversions.ToString(Interaction.IIf(Information.IsDBNull(InsuranceData.Rows[0]["TPA_NAME"]), "", Strings.StrConv(InsuranceData.Rows[0]["TPA_NAME"].ToString(), VbStrConv.Uppercase, 0))));
           }
           else
           {
-            HTMLstr = HTMLstr.Replace("[insurance]", Conversions.ToString(Interaction.IIf(Information.IsDBNull(DataTable2.Rows[0]["inc_desc"]), "", Strings.StrConv(DataTable2.Rows[0]["inc_desc"].ToString(), VbStrConv.ProperCase, 0))));
-            HTMLstr = HTMLstr.Replace("[PolicyName]", Conversions.ToString(Interaction.IIf(Information.IsDBNull(DataTable2.Rows[0]["POC_NAME"]), "", DataTable2.Rows[0]["POC_NAME"].ToString())));
-            HTMLstr = HTMLstr.Replace("[TPAName]", Conversions.ToString(Interaction.IIf(Information.IsDBNull(DataTable2.Rows[0]["TPA_NAME"]), "", DataTable2.Rows[0]["TPA_NAME"].ToString())));
+            HTMLstr = HTMLstr.Replace("[insurance]", Conversions.ToString(Interaction.IIf(Information.IsDBNull(InsuranceData.Rows[0]["inc_desc"]), "", Strings.StrConv(InsuranceData.Rows[0]["inc_desc"].ToString(), VbStrConv.ProperCase, 0))));
+            HTMLstr = HTMLstr.Replace("[PolicyName]", Conversions.ToString(Interaction.IIf(Information.IsDBNull(InsuranceData.Rows[0]["POC_NAME"]), "", InsuranceData.Rows[0]["POC_NAME"].ToString())));
+            HTMLstr = HTMLstr.Replace("[TPAName]", Conversions.ToString(Interaction.IIf(Information.IsDBNull(InsuranceData.Rows[0]["TPA_NAME"]), "", InsuranceData.Rows[0]["TPA_NAME"].ToString())));
           }
 
-          HTMLstr = HTMLstr.Replace("[PlolicyNo]", Conversions.ToString(Interaction.IIf(Information.IsDBNull(DataTable2.Rows[0]["INS_POLICYNO"]), "", DataTable2.Rows[0]["INS_POLICYNO"].ToString())));
+          HTMLstr = HTMLstr.Replace("[PlolicyNo]", Conversions.ToString(Interaction.IIf(Information.IsDBNull(InsuranceData.Rows[0]["INS_POLICYNO"]), "", InsuranceData.Rows[0]["INS_POLICYNO"].ToString())));
         }
         else
         {
@@ -609,13 +609,13 @@ public partial class IP_PrintDisbill : Page
         }
 
         var ApproximateBLL = new ApproximateBLL();
-        DataTable DataTable3 = ApproximateBLL.GetIPParamDetails(Conversions.ToString(Session["HoCode"]));
+        DataTable IPParamData = ApproximateBLL.GetIPParamDetails(Conversions.ToString(Session["HoCode"]));
 
-        if (DataTable3.Rows.Count > 0)
+        if (IPParamData.Rows.Count > 0)
         {
-          pharm = Information.IsDBNull(DataTable3.Rows[0]["Ipc_Phcode"]) ? "" : DataTable3.Rows[0]["Ipc_Phcode"].ToString();
-          DecimalPTPayable = (int)Math.Round(Conversion.Val(Conversions.ToString(Operators.ConcatenateObject(DataTable3.Rows[0]["IPN_NETDECROUND"], ""))));
-          DecimalCredit = (int)Math.Round(Conversion.Val(Conversions.ToString(Operators.ConcatenateObject(DataTable3.Rows[0]["IPN_CRDECROUND"], ""))));
+          pharm = Information.IsDBNull(IPParamData.Rows[0]["Ipc_Phcode"]) ? "" : IPParamData.Rows[0]["Ipc_Phcode"].ToString();
+          DecimalPTPayable = (int)Math.Round(Conversion.Val(Conversions.ToString(Operators.ConcatenateObject(IPParamData.Rows[0]["IPN_NETDECROUND"], ""))));
+          DecimalCredit = (int)Math.Round(Conversion.Val(Conversions.ToString(Operators.ConcatenateObject(IPParamData.Rows[0]["IPN_CRDECROUND"], ""))));
         }
 
 
@@ -694,15 +694,15 @@ public partial class IP_PrintDisbill : Page
           HTMLstr = HTMLstr.Replace("[SGST]", Strings.FormatNumber(SgstTotalAmt, decimalcount));
         }
 
-        string DepCode = Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["USC_NAME"]), "", DisData.Rows[0]["USC_NAME"].ToString()));
+        string BilledUser = Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["USC_NAME"]), "", DisData.Rows[0]["USC_NAME"].ToString()));
 
-        HTMLstr = HTMLstr.Replace("[user]", DepCode);
+        HTMLstr = HTMLstr.Replace("[user]", BilledUser);
         string PrintedUser = Session["UserName"].ToString();
         HTMLstr = HTMLstr.Replace("[PrintedUser]", PrintedUser);
 
-        string CounterCode = Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["CNC_DESC"]), "", DisData.Rows[0]["CNC_DESC"].ToString()));
+        string CounterName = Conversions.ToString(Interaction.IIf(Information.IsDBNull(DisData.Rows[0]["CNC_DESC"]), "", DisData.Rows[0]["CNC_DESC"].ToString()));
 
-        HTMLstr = HTMLstr.Replace("[CounterName]", CounterCode);
+        HTMLstr = HTMLstr.Replace("[CounterName]", CounterName);
 
         if (IsInsurance)
         {
@@ -777,20 +777,20 @@ public partial class IP_PrintDisbill : Page
 
           if (HTMLstr.IndexOf("[IPReceiptDiscCategory]") != -1 & Conversion.Val(Receipt.Rows[0]["Discount"].ToString()) > 0d)
           {
-            DataTable dropDown1Data = IpDischargeBillBLL.GetReceiptDiscountCategory(slno);
+            DataTable ReceiptDiscCategory = IpDischargeBillBLL.GetReceiptDiscountCategory(slno);
 
-            if (dropDown1Data.Rows.Count > 0)
+            if (ReceiptDiscCategory.Rows.Count > 0)
             {
-              if (dropDown1Data.Rows.Count == 1)
+              if (ReceiptDiscCategory.Rows.Count == 1)
               {
-                HTMLstr = HTMLstr.Replace("[IPReceiptDiscCategory]", dropDown1Data.Rows[0]["DCC_DESC"].ToString());
+                HTMLstr = HTMLstr.Replace("[IPReceiptDiscCategory]", ReceiptDiscCategory.Rows[0]["DCC_DESC"].ToString());
               }
               else
               {
                 string htmlTable1 = "";
                 htmlTable1 = "<table style='width:100%;' class='clsdisccatTable'>";
 
-                foreach (DataRow CategoryRow in dropDown1Data.Rows)
+                foreach (DataRow CategoryRow in ReceiptDiscCategory.Rows)
                 {
                   htmlTable1 += "<tr>";
 
@@ -1005,7 +1005,7 @@ public partial class IP_PrintDisbill : Page
             }
 
 
-            if (!(Operators.CompareString(Desc, _dr["hd_CODE"].ToString(), false) == 0) | Operators.CompareString(_dr["hd_CODE"].ToString(), "", false) == 0)
+            if (!(Operators.CompareString(LastHeadCode, _dr["hd_CODE"].ToString(), false) == 0) | Operators.CompareString(_dr["hd_CODE"].ToString(), "", false) == 0)
             {
               srNo = srNo + 1;
               HTMLTable.AppendLine("<tr style='" + ItemTable.ItemRowStyle + "' >");
@@ -1071,7 +1071,7 @@ public partial class IP_PrintDisbill : Page
               }
 
               HTMLTable.AppendLine("</tr>");
-              Desc = _dr["hd_CODE"].ToString();
+              LastHeadCode = _dr["hd_CODE"].ToString();
             }
           }
         }
@@ -1335,8 +1335,7 @@ public partial class IP_PrintDisbill : Page
         {
           if (!ReferenceEquals(TaxPrintTable, null))
           {
-            DataTable DYDataTable;
-            DYDataTable = IpDischargeBillBLL.DischargeBillForDetailPrint(slno, ipno, "", "", false, false, false, "", "N", "N", "", false, false, false, false, false);
+            DataTable BillTaxDetails = IpDischargeBillBLL.DischargeBillForDetailPrint(slno, ipno, "", "", false, false, false, "", "N", "N", "", false, false, false, false, false);
 
             TaxTable.AppendLine("<table id='tblTaxList'  cellspacing='0' cellpadding='0' style='" + TaxPrintTable.TableStyle + "'>");
             TaxTable.AppendLine("<thead>");
@@ -1384,7 +1383,7 @@ public partial class IP_PrintDisbill : Page
               string TaxCode = Conversions.ToString(TaxMstDT.Rows[cnt]["Tx_Code"]);
 
               // Get Taxable Amount and Tax Amount against Tax Code
-              DataRow[] filterRows = DYDataTable.Select("Tx_Code='" + TaxCode + "'");
+              DataRow[] filterRows = BillTaxDetails.Select("Tx_Code='" + TaxCode + "'");
               TaxTable.AppendLine("      <tr  style='" + TaxPrintTable.ItemRowStyle + "'>");
               foreach (PrintField Row in TaxPrintTable.Fields)
               {
@@ -1398,22 +1397,22 @@ public partial class IP_PrintDisbill : Page
                   }
                   else if (Operators.CompareString(IdStr, "Taxamount", false) == 0)
                   {
-                    object Total = DYDataTable.Compute("sum(Taxable)", "Tx_Code = '" + TaxCode + "'");
+                    object Total = BillTaxDetails.Compute("sum(Taxable)", "Tx_Code = '" + TaxCode + "'");
                     TaxTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='" + Row.ItemStyle + TaxPrintTable.ItemDefaultCellStyle + "'>", Interaction.IIf(Information.IsDBNull(Total), 0, Strings.FormatNumber(Conversion.Val(Total), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
                   }
                   else if (Operators.CompareString(IdStr, "Cgst", false) == 0)
                   {
-                    object CgstAmt = DYDataTable.Compute("sum(Cgst)", "Tx_Code = '" + TaxCode + "'");
+                    object CgstAmt = BillTaxDetails.Compute("sum(Cgst)", "Tx_Code = '" + TaxCode + "'");
                     TaxTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='" + Row.ItemStyle + TaxPrintTable.ItemDefaultCellStyle + "'>", Interaction.IIf(Information.IsDBNull(CgstAmt), 0, Strings.FormatNumber(Conversion.Val(CgstAmt), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
                   }
                   else if (Operators.CompareString(IdStr, "Sgst", false) == 0)
                   {
-                    object SgstAmt = DYDataTable.Compute("sum(Sgst)", "Tx_Code = '" + TaxCode + "'");
+                    object SgstAmt = BillTaxDetails.Compute("sum(Sgst)", "Tx_Code = '" + TaxCode + "'");
                     TaxTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='" + Row.ItemStyle + TaxPrintTable.ItemDefaultCellStyle + "'>", Interaction.IIf(Information.IsDBNull(SgstAmt), 0, Strings.FormatNumber(Conversion.Val(SgstAmt), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
                   }
                   else if (Operators.CompareString(IdStr, "Total", false) == 0)
                   {
-                    object Tottax = DYDataTable.Compute("sum(Tottax)", "Tx_Code = '" + TaxCode + "'");
+                    object Tottax = BillTaxDetails.Compute("sum(Tottax)", "Tx_Code = '" + TaxCode + "'");
                     TaxTable.AppendLine(Conversions.ToString(Operators.ConcatenateObject(Operators.ConcatenateObject("<td style='" + Row.ItemStyle + TaxPrintTable.ItemDefaultCellStyle + "'>", Interaction.IIf(Information.IsDBNull(Tottax), 0, Strings.FormatNumber(Conversion.Val(Tottax), decimalcount, TriState.UseDefault, TriState.UseDefault, TriState.UseDefault))), "</td>")));
                   }
                 }
